@@ -29,6 +29,7 @@ namespace Statistics
 		private System.Windows.Forms.MainMenu mainMenu;
 		private System.Windows.Forms.MenuItem menuItemApp;
 		private System.Windows.Forms.MenuItem menuItemExit;
+		private System.Windows.Forms.MenuItem menuItemStart;
 		
 		private System.Windows.Forms.MenuItem menuItemDisplay;
 
@@ -72,6 +73,7 @@ namespace Statistics
 				timerStart.Enabled = true;
 				
 				string[] ss = System.Environment.GetCommandLineArgs();
+				mainArgs = ss;
 				// A non-empty first command-line argument overrides the product version shown in
 				// the title.
 				if (ss.Length > 1 && ss[1].Length>0 )
@@ -383,6 +385,7 @@ namespace Statistics
 			System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(FormMain));
 			this.mainMenu = new System.Windows.Forms.MainMenu(this.components);
 			this.menuItemApp = new System.Windows.Forms.MenuItem();
+			this.menuItemStart = new System.Windows.Forms.MenuItem();
 			this.menuItemLogs = new System.Windows.Forms.MenuItem();
 			this.menuItem1 = new System.Windows.Forms.MenuItem();
 			this.menuItemExit = new System.Windows.Forms.MenuItem();
@@ -402,25 +405,32 @@ namespace Statistics
 			// 
 			this.menuItemApp.Index = 0;
 			this.menuItemApp.MenuItems.AddRange(new System.Windows.Forms.MenuItem[] {
+																						this.menuItemStart,
 																						this.menuItemLogs,
 																						this.menuItem1,
 																						this.menuItemExit});
 			this.menuItemApp.Text = "&Application";
 			// 
+			// menuItemStart
+			// 
+			this.menuItemStart.Index = 0;
+			this.menuItemStart.Text = "Start";
+			this.menuItemStart.Click += new System.EventHandler(this.menuItemStart_Click);
+			// 
 			// menuItemLogs
 			// 
-			this.menuItemLogs.Index = 0;
+			this.menuItemLogs.Index = 1;
 			this.menuItemLogs.Text = "Logs";
 			this.menuItemLogs.Click += new System.EventHandler(this.menuItemLogs_Click);
 			// 
 			// menuItem1
 			// 
-			this.menuItem1.Index = 1;
+			this.menuItem1.Index = 2;
 			this.menuItem1.Text = "-";
 			// 
 			// menuItemExit
 			// 
-			this.menuItemExit.Index = 2;
+			this.menuItemExit.Index = 3;
 			this.menuItemExit.Text = "E&xit";
 			this.menuItemExit.Click += new System.EventHandler(this.menuItemExit_Click);
 			// 
