@@ -78,7 +78,7 @@ namespace Statistics
 			this.Text = "Logs";
 			this.TransparencyKey = System.Drawing.Color.Silver;
 			this.WindowState = System.Windows.Forms.FormWindowState.Maximized;
-			this.Closing += new System.ComponentModel.CancelEventHandler(this.FormLog_Closing);
+			this.FormClosing += new System.Windows.Forms.FormClosingEventHandler(this.FormLog_Closing);
 			this.ResumeLayout(false);
 
 		}
@@ -105,11 +105,13 @@ namespace Statistics
 		}
 
 		/// <summary>
-		/// Closing only hides the window, so the same instance and its text survive and the Logs
-		/// menu can show it again.
+		/// Closing by the user only hides the window, so the same instance and its text survive and
+		/// the Logs menu can show it again; it closes with the main window.
 		/// </summary>
-		private void FormLog_Closing(object sender, CancelEventArgs e)
+		private void FormLog_Closing(object sender, FormClosingEventArgs e)
 		{
+			if (e.CloseReason != CloseReason.UserClosing)
+				return;
 			e.Cancel = true;
 			this.Hide();
 		}

@@ -127,7 +127,7 @@ namespace Statistics
 					byte[] correctAssembly = new byte[dataLen];
 					Buffer.BlockCopy(rawAssembly,0,correctAssembly,0,dataLen);
 				
-					System.Reflection.Assembly reflecAssembly = domain.Load(rawAssembly);
+					System.Reflection.Assembly reflecAssembly = domain.Load(correctAssembly);
 
 					return reflecAssembly;
 				}

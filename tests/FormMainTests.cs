@@ -97,6 +97,22 @@ namespace Statistics.Tests
 		}
 
 		[Fact]
+		public void LogWindowClosesWithItsMainWindow()
+		{
+			Assert.True(m_Program.OnUi(() =>
+			{
+				Form parent = new Form();
+				parent.IsMdiContainer = true;
+				FormLog log = new FormLog();
+				log.MdiParent = parent;
+				parent.Show();
+				log.Show();
+				parent.Close();
+				return parent.IsDisposed && log.IsDisposed;
+			}));
+		}
+
+		[Fact]
 		public void InternalsReportsTheManagersFields()
 		{
 			m_Program.Click(1, "Internals");
