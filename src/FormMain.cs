@@ -35,8 +35,8 @@ namespace Statistics
 
 		private System.Windows.Forms.MenuItem menuItemLogs;
 		private System.Timers.Timer timerStart;
-		private System.Windows.Forms.MenuItem menuItem2;
-		private System.Windows.Forms.MenuItem menuItem1;
+		private System.Windows.Forms.MenuItem menuItemInternals;
+		private System.Windows.Forms.MenuItem menuItemSeparator;
 
 		// Queue to serialize access to UI control
 		private AutoQueue m_UIQueue;
@@ -334,7 +334,7 @@ namespace Statistics
 		}
 			
 		#endregion Events
-		private void menuItem2_Click(object sender, System.EventArgs e)
+		private void menuItemInternals_Click(object sender, System.EventArgs e)
 		{
 			// Inspection runs on its own thread so the UI is not blocked.
 			Thread thr = ThreadFactory.Instance.GetNewThread(new ThreadStart (StartInpection),"Internals");
@@ -387,10 +387,10 @@ namespace Statistics
 			this.menuItemApp = new System.Windows.Forms.MenuItem();
 			this.menuItemStart = new System.Windows.Forms.MenuItem();
 			this.menuItemLogs = new System.Windows.Forms.MenuItem();
-			this.menuItem1 = new System.Windows.Forms.MenuItem();
+			this.menuItemSeparator = new System.Windows.Forms.MenuItem();
 			this.menuItemExit = new System.Windows.Forms.MenuItem();
 			this.menuItemDisplay = new System.Windows.Forms.MenuItem();
-			this.menuItem2 = new System.Windows.Forms.MenuItem();
+			this.menuItemInternals = new System.Windows.Forms.MenuItem();
 			this.timerStart = new System.Timers.Timer();
 			((System.ComponentModel.ISupportInitialize)(this.timerStart)).BeginInit();
 			this.SuspendLayout();
@@ -407,7 +407,7 @@ namespace Statistics
 			this.menuItemApp.MenuItems.AddRange(new System.Windows.Forms.MenuItem[] {
 																						this.menuItemStart,
 																						this.menuItemLogs,
-																						this.menuItem1,
+																						this.menuItemSeparator,
 																						this.menuItemExit});
 			this.menuItemApp.Text = "&Application";
 			// 
@@ -423,10 +423,10 @@ namespace Statistics
 			this.menuItemLogs.Text = "Logs";
 			this.menuItemLogs.Click += new System.EventHandler(this.menuItemLogs_Click);
 			// 
-			// menuItem1
+			// menuItemSeparator
 			// 
-			this.menuItem1.Index = 2;
-			this.menuItem1.Text = "-";
+			this.menuItemSeparator.Index = 2;
+			this.menuItemSeparator.Text = "-";
 			// 
 			// menuItemExit
 			// 
@@ -438,15 +438,15 @@ namespace Statistics
 			// 
 			this.menuItemDisplay.Index = 1;
 			this.menuItemDisplay.MenuItems.AddRange(new System.Windows.Forms.MenuItem[] {
-																							this.menuItem2});
+																							this.menuItemInternals});
 			this.menuItemDisplay.Text = "Dis&play";
 			this.menuItemDisplay.Visible = false;
 			// 
-			// menuItem2
+			// menuItemInternals
 			// 
-			this.menuItem2.Index = 0;
-			this.menuItem2.Text = "Internals";
-			this.menuItem2.Click += new System.EventHandler(this.menuItem2_Click);
+			this.menuItemInternals.Index = 0;
+			this.menuItemInternals.Text = "Internals";
+			this.menuItemInternals.Click += new System.EventHandler(this.menuItemInternals_Click);
 			// 
 			// timerStart
 			// 
