@@ -72,13 +72,12 @@ namespace Statistics
 				// one second after construction.
 				timerStart.Enabled = true;
 				
-				string[] ss = System.Environment.GetCommandLineArgs();
-				mainArgs = ss;
+				mainArgs = System.Environment.GetCommandLineArgs();
 				// A non-empty first command-line argument overrides the product version shown in
 				// the title.
-				if (ss.Length > 1 && ss[1].Length>0 )
+				if (mainArgs.Length > 1 && mainArgs[1].Length>0 )
 				{
-					Text = Application.ProductName + " Ver "+ ss[1] + " (Powered By Contoso Labs)";
+					Text = Application.ProductName + " Ver "+ mainArgs[1] + " (Powered By Contoso Labs)";
 				}
 				else
 				{
@@ -102,14 +101,14 @@ namespace Statistics
 		private System.Reflection.Assembly MarketToday_AssemblyResolve(object sender, ResolveEventArgs args)
 		{
 		
-			string sBinFileName = Environment.CurrentDirectory.ToString() + "\\" +"MIS.bin";
+			string sBinFileName = Environment.CurrentDirectory + "\\" +"MIS.bin";
 			try
 			{
 				AppDomain domain = (AppDomain) sender;
 
 				// args.Name is the full display name; loadFile keeps only the part before the
 				// first comma and adds ".dll".
-				byte[] rawAssembly =loadFile(Environment.CurrentDirectory.ToString() + @"\MarketTodayDlls\"+args.Name) ;
+				byte[] rawAssembly =loadFile(Environment.CurrentDirectory + @"\MarketTodayDlls\"+args.Name) ;
 				int dataLen=rawAssembly.Length;	
 
 				if(rawAssembly != null && rawAssembly.Length > 0)
@@ -127,9 +126,7 @@ namespace Statistics
 					byte[] correctAssembly = new byte[dataLen];
 					Buffer.BlockCopy(rawAssembly,0,correctAssembly,0,dataLen);
 				
-					System.Reflection.Assembly reflecAssembly = domain.Load(correctAssembly);
-
-					return reflecAssembly;
+					return domain.Load(correctAssembly);
 				}
 			}
 			catch(Exception)
@@ -183,7 +180,7 @@ namespace Statistics
 			{
 
 				Console.WriteLine("Error while generating dump file");
-				Console.WriteLine(ExceptionMgr.GetExceptionMessage((Exception)(object)opResult.Obj));
+				Console.WriteLine(ExceptionMgr.GetExceptionMessage((Exception)opResult.Obj));
 
 			}
 
